@@ -9,6 +9,19 @@ public unsafe class VVS
 	protected int x, y;
 	protected System.Drawing.Graphics Canvas;
 
+	/// <summary>
+	/// The new component is linked in after forra, the one created before it (null for the first).
+	/// </summary>
+	public VVS(string namn, int x, int y, System.Drawing.Graphics Canvas, VVS forra)
+	{
+		this.namn=(sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(namn);
+		this.x=x;
+		this.y=y;
+		this.Canvas=Canvas;
+		if (forra != null)
+			forra.next=this;
+	}
+
 	public virtual int get_x()
 	{
 		return x;
@@ -73,6 +86,15 @@ unsafe class NOD : VVS
 	private sbyte* old_buf;
 	private bool reglerbar,ok;
 
+	public NOD(string namn, int x, int y, System.Drawing.Graphics Canvas, VVS forra, double tryck,
+	           bool reglerbar) : base(namn,x,y,Canvas,forra)
+	{
+		this.tryck=tryck;
+		this.reglerbar=reglerbar;
+		i_fak=tryck;
+		k_tal=0.01;
+	}
+
 	public double get_tryck()
 	{
 		return tryck;
@@ -133,6 +155,32 @@ unsafe class VENTIL : VVS
 	private NOD in_,ut;
 	private sbyte* old_buf1,old_buf2,old_buf3;
 
+	public VENTIL(string namn, int x, int y, System.Drawing.Graphics Canvas, VVS forra, NOD in_, NOD ut,
+	              double adm, double gt, double vpos) : base(namn,x,y,Canvas,forra)
+	{
+		this.in_=in_;
+		this.ut=ut;
+		this.adm=adm;
+		this.gt=gt;
+		this.vpos=vpos;
+		set_vpos=vpos;
+	}
+
+	public override void open()
+	{
+		set_vpos=1;
+	}
+
+	public override void close()
+	{
+		set_vpos=0;
+	}
+
+	public override void set_gt(double GT)
+	{
+		gt=GT;
+	}
+
 	public override int get_x()
 	{
 		return x;
@@ -191,6 +239,19 @@ unsafe class FILTER : VVS
 	private NOD in_,ut;
 	private bool autorens,bytt;
 	private sbyte* old_buf1,old_buf2;
+
+	public FILTER(string namn, int x, int y, System.Drawing.Graphics Canvas, VVS forra, NOD in_, NOD ut,
+	              double adm, VENTIL v2, VENTIL v4, VENTIL v5, bool autorens) : base(namn,x,y,Canvas,forra)
+	{
+		this.in_=in_;
+		this.ut=ut;
+		this.adm=adm;
+		this.v2=v2;
+		this.v4=v4;
+		this.v5=v5;
+		this.autorens=autorens;
+		vpos=1;
+	}
 }
 
 
@@ -201,6 +262,31 @@ unsafe class PUMP : VVS
 	private double speed,set_speed,gt,flode;
 	private NOD in_,ut;
 	private sbyte* old_buf1,old_buf2,old_buf3;
+
+	public PUMP(string namn, int x, int y, System.Drawing.Graphics Canvas, VVS forra, NOD in_, NOD ut,
+	            double a, double b, double gt) : base(namn,x,y,Canvas,forra)
+	{
+		this.in_=in_;
+		this.ut=ut;
+		this.a=a;
+		this.b=b;
+		this.gt=gt;
+	}
+
+	public override void open()
+	{
+		set_speed=1;
+	}
+
+	public override void close()
+	{
+		set_speed=0;
+	}
+
+	public override void set_gt(double GT)
+	{
+		gt=GT;
+	}
 
 	public override bool is_pump()
 	{
@@ -254,6 +340,14 @@ unsafe class VVXL : VVS
 	private double adm,flode;
 	private NOD in_,ut;
 	private sbyte* old_buf;
+
+	public VVXL(string namn, int x, int y, System.Drawing.Graphics Canvas, VVS forra, NOD in_, NOD ut,
+	            double adm) : base(namn,x,y,Canvas,forra)
+	{
+		this.in_=in_;
+		this.ut=ut;
+		this.adm=adm;
+	}
 
 	public override void dynamik(double dt)
 	{

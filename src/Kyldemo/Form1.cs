@@ -31,6 +31,31 @@ namespace Kyldemo
 		private System.Windows.Forms.MenuItem menuItem6;
 		private System.ComponentModel.IContainer components;
 
+		/// <summary>
+		/// Builds the circuit; the list runs in creation order, nodes first.
+		/// </summary>
+		public Form1()
+		{
+			InitializeComponent();
+			Canvas=CreateGraphics();
+			first=n1=new NOD("N1",30,300,Canvas,null,1.0,false);
+			n2=new NOD("N2",150,300,Canvas,n1,1.0,true);
+			n3=new NOD("N3",270,300,Canvas,n2,1.0,true);
+			n4=new NOD("N4",390,300,Canvas,n3,1.0,true);
+			n5=new NOD("N5",510,300,Canvas,n4,1.0,true);
+			n6=new NOD("N6",630,300,Canvas,n5,1.0,true);
+			n7=new NOD("N7",750,300,Canvas,n6,1.0,false);
+			n8=new NOD("N8",390,500,Canvas,n7,1.0,false);
+			p1=new PUMP("P1",90,300,Canvas,n8,n1,n2,10,3,0.2);
+			v1=new VENTIL("V1",210,300,Canvas,p1,n2,n3,10,0.1,1);
+			v2=new VENTIL("V2",330,300,Canvas,v1,n3,n4,10,0.1,1);
+			v3=new VENTIL("V3",690,300,Canvas,v2,n6,n7,10,0.1,1);
+			v4=new VENTIL("V4",390,400,Canvas,v3,n4,n8,10,0.1,0);
+			v5=new VENTIL("V5",390,180,Canvas,v4,n3,n5,10,0.1,0);
+			f1=new FILTER("F1",450,300,Canvas,v5,n4,n5,10,v2,v4,v5,false);
+			vx1=new VVXL("VX1",570,300,Canvas,f1,n5,n6,10);
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )
@@ -127,6 +152,13 @@ namespace Kyldemo
 			this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseDown);
 			this.Paint += new System.Windows.Forms.PaintEventHandler(this.Kylsystem_Paint);
 		}
+
+		[STAThread]
+		static void Main() 
+		{
+			Application.Run(new Form1());
+		}
+
 		private void Kylsystem_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			VVS komp=first;
@@ -195,6 +227,8 @@ namespace Kyldemo
 			VVS komp=first;
 			while (komp != null && komp.klick(e.X,e.Y) == null)
 				komp=komp.nextkomp();
+			// This is stored even when null, but the menus only open after a hit.
+			klickad_komponent=komp;
 			if (komp != null){
 				if (komp.is_pump()){
 					PumpMeny.Show(this,new Point(komp.get_x()-20,komp.get_y()-60));
@@ -202,8 +236,6 @@ namespace Kyldemo
 					VentilMeny.Show(this,new Point(komp.get_x()-20,komp.get_y()-60));
 				}
 			}
-			// This is stored even when null, but the menus only open after a hit.
-			klickad_komponent=komp;
 		}
 	}
 }
