@@ -252,6 +252,35 @@ unsafe class FILTER : VVS
 		this.autorens=autorens;
 		vpos=1;
 	}
+
+	/// <summary>
+	/// Flow as through a valve, with vpos as how open the filter is (1 clean). Forward flow clogs
+	/// it and reverse flow (backflush) cleans it; with autorens it switches v2, v4 and v5 itself
+	/// when half clogged, and back when clean.
+	/// </summary>
+	public override void dynamik(double dt)
+	{
+		double delta_tryck=in_.get_tryck()-ut.get_tryck();
+		flode=System.Math.Sign(delta_tryck)*adm*vpos*System.Math.Sqrt(System.Math.Abs(delta_tryck));
+		if (flode > -0.1 && flode < 0.1) 
+			flode=0;
+		in_.add_flode(-flode);
+		ut.add_flode(flode);
+		vpos=vpos-0.002*flode*dt;
+		if (vpos>1)
+			vpos=1;
+		if (autorens && !bytt && vpos<0.5){
+			bytt=true;
+			v2.close();
+			v4.open();
+			v5.open();
+		}else if (autorens && bytt && vpos==1){
+			bytt=false;
+			v2.open();
+			v4.close();
+			v5.close();
+		}
+	}
 }
 
 

@@ -52,7 +52,7 @@ namespace Kyldemo
 			v3=new VENTIL("V3",690,300,Canvas,v2,n6,n7,10,0.1,1);
 			v4=new VENTIL("V4",390,400,Canvas,v3,n4,n8,10,0.1,0);
 			v5=new VENTIL("V5",390,180,Canvas,v4,n3,n5,10,0.1,0);
-			f1=new FILTER("F1",450,300,Canvas,v5,n4,n5,10,v2,v4,v5,false);
+			f1=new FILTER("F1",450,300,Canvas,v5,n4,n5,10,v2,v4,v5,true);
 			vx1=new VVXL("VX1",570,300,Canvas,f1,n5,n6,10);
 		}
 
