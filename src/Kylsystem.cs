@@ -76,6 +76,28 @@ public unsafe class VVS
 		return next;
 	}
 
+	/// <summary>
+	/// Clears the area at (px, py) to the form's background, then writes varde there with two
+	/// decimals.
+	/// </summary>
+	protected void skriv(double varde, int px, int py)
+	{
+		Canvas.FillRectangle(System.Drawing.SystemBrushes.Control,px,py,40,13);
+		Canvas.DrawString(varde.ToString("F2"),System.Drawing.SystemFonts.DefaultFont,
+		                  System.Drawing.Brushes.Black,px,py);
+	}
+
+	/// <summary>
+	/// The pipes from in_ to this component and on to ut, and its name at (px, py).
+	/// </summary>
+	protected void rita_ror(VVS in_, VVS ut, int px, int py)
+	{
+		Canvas.DrawLine(System.Drawing.Pens.Black,in_.get_x(),in_.get_y(),x,y);
+		Canvas.DrawLine(System.Drawing.Pens.Black,x,y,ut.get_x(),ut.get_y());
+		Canvas.DrawString(new string(namn),System.Drawing.SystemFonts.DefaultFont,
+		                  System.Drawing.Brushes.Black,px,py);
+	}
+
 }
 
 
@@ -137,6 +159,18 @@ unsafe class NOD : VVS
 		summaflode=0;
 	}
 
+	public override void rita()
+	{
+		Canvas.FillEllipse(System.Drawing.Brushes.Black,x-4,y-4,8,8);
+		Canvas.DrawString(new string(namn),System.Drawing.SystemFonts.DefaultFont,
+		                  System.Drawing.Brushes.Black,x-20,y+6);
+	}
+
+	public override void display()
+	{
+		skriv(tryck,x+4,y+6);
+	}
+
 	public override int get_x()
 	{
 		return x;
@@ -179,6 +213,21 @@ unsafe class VENTIL : VVS
 	public override void set_gt(double GT)
 	{
 		gt=GT;
+	}
+
+	public override void rita()
+	{
+		rita_ror(in_,ut,x-15,y+12);
+		Canvas.FillPolygon(System.Drawing.Brushes.Black,new System.Drawing.Point[] {
+			new System.Drawing.Point(x-15,y-10),new System.Drawing.Point(x+15,y+10),
+			new System.Drawing.Point(x+15,y-10),new System.Drawing.Point(x-15,y+10)});
+	}
+
+	public override void display()
+	{
+		skriv(vpos,x+5,y-50);
+		skriv(flode,x+5,y-37);
+		skriv(gt,x+5,y-24);
 	}
 
 	public override int get_x()
@@ -253,6 +302,20 @@ unsafe class FILTER : VVS
 		vpos=1;
 	}
 
+	public override void rita()
+	{
+		rita_ror(in_,ut,x-10,y+10);
+		Canvas.FillRectangle(System.Drawing.SystemBrushes.Control,x-10,y-7,20,14);
+		Canvas.DrawRectangle(System.Drawing.Pens.Black,x-10,y-7,20,14);
+		Canvas.DrawLine(System.Drawing.Pens.Black,x-10,y+7,x+10,y-7);
+	}
+
+	public override void display()
+	{
+		skriv(flode,x-45,y-37);
+		skriv(vpos,x-45,y-24);
+	}
+
 	/// <summary>
 	/// Flow as through a valve, with vpos as how open the filter is (1 clean). Forward flow clogs
 	/// it and reverse flow (backflush) cleans it; with autorens it switches v2, v4 and v5 itself
@@ -317,6 +380,20 @@ unsafe class PUMP : VVS
 		gt=GT;
 	}
 
+	public override void rita()
+	{
+		rita_ror(in_,ut,x-10,y+22);
+		Canvas.FillEllipse(System.Drawing.SystemBrushes.Control,x-20,y-20,40,40);
+		Canvas.DrawEllipse(System.Drawing.Pens.Black,x-20,y-20,40,40);
+	}
+
+	public override void display()
+	{
+		skriv(speed,x+5,y-62);
+		skriv(flode,x+5,y-49);
+		skriv(gt,x+5,y-36);
+	}
+
 	public override bool is_pump()
 	{
 		return true;	
@@ -376,6 +453,18 @@ unsafe class VVXL : VVS
 		this.in_=in_;
 		this.ut=ut;
 		this.adm=adm;
+	}
+
+	public override void rita()
+	{
+		rita_ror(in_,ut,x-12,y+10);
+		Canvas.FillRectangle(System.Drawing.SystemBrushes.Control,x-10,y-7,20,14);
+		Canvas.DrawRectangle(System.Drawing.Pens.Black,x-10,y-7,20,14);
+	}
+
+	public override void display()
+	{
+		skriv(flode,x+5,y-24);
 	}
 
 	public override void dynamik(double dt)

@@ -38,7 +38,7 @@ namespace Kyldemo
 		{
 			InitializeComponent();
 			Canvas=CreateGraphics();
-			first=n1=new NOD("N1",30,300,Canvas,null,1.0,false);
+			first=n1=new NOD("N1",20,300,Canvas,null,1.0,false);
 			n2=new NOD("N2",150,300,Canvas,n1,1.0,true);
 			n3=new NOD("N3",270,300,Canvas,n2,1.0,true);
 			n4=new NOD("N4",390,300,Canvas,n3,1.0,true);
@@ -51,7 +51,7 @@ namespace Kyldemo
 			v2=new VENTIL("V2",330,300,Canvas,v1,n3,n4,10,0.1,1);
 			v3=new VENTIL("V3",690,300,Canvas,v2,n6,n7,10,0.1,1);
 			v4=new VENTIL("V4",390,400,Canvas,v3,n4,n8,10,0.1,0);
-			v5=new VENTIL("V5",390,180,Canvas,v4,n3,n5,10,0.1,0);
+			v5=new VENTIL("V5",390,120,Canvas,v4,n3,n5,10,0.1,0);
 			f1=new FILTER("F1",450,300,Canvas,v5,n4,n5,10,v2,v4,v5,true);
 			vx1=new VVXL("VX1",570,300,Canvas,f1,n5,n6,10);
 		}

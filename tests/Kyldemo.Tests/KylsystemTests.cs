@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Reflection;
 using Kyldemo;
 using Xunit;
@@ -106,6 +107,45 @@ public class KylsystemTests
 		Assert.Equal(0.0,Tal(v5,"set_vpos"));
 		Assert.True(Tal(bakspolat,"flode") < 0);
 		Assert.Equal(1.0,Tal(bakspolat,"vpos"));
+	}
+
+	static string Yta(Bitmap bild, int px, int py)
+	{
+		string pixlar="";
+		for (int i=px; i<px+40; i++)
+			for (int j=py; j<py+13; j++)
+				pixlar+=bild.GetPixel(i,j).ToArgb()+",";
+		return pixlar;
+	}
+
+	static Bitmap Bild(bool steg_forst)
+	{
+		Bitmap bild=new Bitmap(200,200);
+		Graphics canvas=Graphics.FromImage(bild);
+		canvas.Clear(SystemColors.Control);
+		NOD a=new NOD("A",20,100,canvas,null,5.0,false);
+		NOD b=new NOD("B",180,100,canvas,a,1.0,false);
+		VENTIL v=new VENTIL("V",100,100,canvas,b,a,b,10,0.1,1);
+		if (steg_forst)
+			v.dynamik(0.2);
+		for (VVS komp=a; komp != null; komp=komp.nextkomp()){
+			komp.rita();
+			komp.display();
+		}
+		v.dynamik(0.2);
+		v.display();
+		return bild;
+	}
+
+	[Fact]
+	public void KomponenternaRitasOchVardenaSkrivsOmPaRensadYta()
+	{
+		Bitmap bild=Bild(false), facit=Bild(true);
+		Assert.Equal(Color.Black.ToArgb(),bild.GetPixel(100,100).ToArgb());
+		Bitmap tom=new Bitmap(200,200);
+		Graphics.FromImage(tom).Clear(SystemColors.Control);
+		Assert.NotEqual(Yta(tom,105,63),Yta(bild,105,63));
+		Assert.Equal(Yta(facit,105,63),Yta(bild,105,63));
 	}
 
 	static void Rampa(VVS komp, string falt)
