@@ -200,6 +200,7 @@ namespace Kyldemo
 		{
 			Gtid gtid=new Gtid(klickad_komponent.get_gt(),klickad_komponent);
 			gtid.ShowDialog();
+			gtid.Dispose();
 		}
 
 		private void menuItem4_Click(object sender, System.EventArgs e)
@@ -216,6 +217,7 @@ namespace Kyldemo
 		{
 			Gtid gtid=new Gtid(klickad_komponent.get_gt(),klickad_komponent);
 			gtid.ShowDialog();
+			gtid.Dispose();
 		}
 
 		/// <summary>
