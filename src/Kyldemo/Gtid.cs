@@ -22,12 +22,11 @@ namespace Kyldemo
 		/// Assigning Value throws if gt lies outside the control's Minimum and Maximum.
 		/// </summary>
 		public Gtid(double gt,VVS komp)
-				{
-					InitializeComponent();
-					this.komp=komp;
-					decimal a=new decimal(gt);
-					gt_updown.Value=a;
-				}
+		{
+			InitializeComponent();
+			this.komp=komp;
+			gt_updown.Value=new decimal(gt);
+		}
 
 		/// <summary>
 		/// Clean up any resources being used.
@@ -51,10 +50,7 @@ namespace Kyldemo
 		private void OK_button_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
-			double gt;
-			decimal d=gt_updown.Value;
-			gt=(double)d;
-			komp.set_gt(gt);
+			komp.set_gt((double)gt_updown.Value);
 		}
 
 		private void Cancel_button_Click(object sender, System.EventArgs e)
